@@ -943,9 +943,11 @@ namespace HTCWeatherMaster
                 long RecordCount = 0;
                 using (SQLiteCommand command = new SQLiteCommand("SELECT COUNT(*) FROM cities", connection))
                 {
-                    SQLiteDataReader reader = command.ExecuteReader();
-                    reader.Read();
-                    RecordCount = (long)reader[0];
+                    using (SQLiteDataReader reader = command.ExecuteReader())
+                    {
+                        reader.Read();
+                        RecordCount = (long)reader[0];
+                    }
                 }
 
                 using (SQLiteCommand command = new SQLiteCommand(connection))
@@ -1491,11 +1493,13 @@ namespace HTCWeatherMaster
                         // ASCII and treats % and _ as wildcards. If any existing row matches,
                         // nothing is inserted and the method returns without a message. SET relies
                         // on this to reuse an existing city.
-                        SQLiteDataReader reader = command.ExecuteReader();
-                        if (reader.HasRows)
+                        using (SQLiteDataReader reader = command.ExecuteReader())
                         {
-                            Hourglass(false);
-                            return;
+                            if (reader.HasRows)
+                            {
+                                Hourglass(false);
+                                return;
+                            }
                         }
                     }
                     using (SQLiteCommand command = new SQLiteCommand(connection))
@@ -1591,11 +1595,13 @@ namespace HTCWeatherMaster
                     {
                         command.CommandText = "SELECT * FROM cities WHERE accuweatherCode LIKE @code;";
                         command.Parameters.AddWithValue("@code", LocationCode);
-                        SQLiteDataReader reader = command.ExecuteReader();
-                        if (reader.HasRows) 
+                        using (SQLiteDataReader reader = command.ExecuteReader())
                         {
-                            Hourglass(false);
-                            return;
+                            if (reader.HasRows) 
+                            {
+                                Hourglass(false);
+                                return;
+                            }
                         }
                     }
                     using (SQLiteCommand command = new SQLiteCommand(connection))
@@ -1689,12 +1695,14 @@ namespace HTCWeatherMaster
                     {
                         command.CommandText = "SELECT * FROM Countries WHERE Country like @country;";
                         command.Parameters.AddWithValue("@country", Country);
-                        SQLiteDataReader reader = command.ExecuteReader();
-                        if (reader.HasRows) 
+                        using (SQLiteDataReader reader = command.ExecuteReader())
                         {
-                            MessageBox.Show("The Country you are trying to add already exists in the database.");
-                            Hourglass(false);
-                            return;
+                            if (reader.HasRows) 
+                            {
+                                MessageBox.Show("The Country you are trying to add already exists in the database.");
+                                Hourglass(false);
+                                return;
+                            }
                         }
                     }
                     using (SQLiteCommand command = new SQLiteCommand(connection))
@@ -1813,15 +1821,17 @@ namespace HTCWeatherMaster
                                 {
                                     command.CommandText = "SELECT cityName, state, country, accuweatherCode FROM cities WHERE accuweatherCode = @code;";
                                     command.Parameters.AddWithValue("@code", woeid);
-                                    SQLiteDataReader reader = command.ExecuteReader();
-                                    while (reader.Read())
+                                    using (SQLiteDataReader reader = command.ExecuteReader())
                                     {
-                                        CityDBEntry db = new CityDBEntry();
-                                        db.cityName = reader["cityName"].ToString();
-                                        db.state = reader["state"].ToString();
-                                        db.country = reader["country"].ToString();
-                                        db.accuweatherCode = reader["accuweatherCode"].ToString();
-                                        XDB.Cities.Add(db);
+                                        while (reader.Read())
+                                        {
+                                            CityDBEntry db = new CityDBEntry();
+                                            db.cityName = reader["cityName"].ToString();
+                                            db.state = reader["state"].ToString();
+                                            db.country = reader["country"].ToString();
+                                            db.accuweatherCode = reader["accuweatherCode"].ToString();
+                                            XDB.Cities.Add(db);
+                                        }
                                     }
                                 }
                             }
@@ -1873,22 +1883,24 @@ namespace HTCWeatherMaster
                             {
                                 command.CommandText = "SELECT * FROM cities WHERE accuweatherCode = @code;";
                                 command.Parameters.AddWithValue("@code", entry.accuweatherCode);
-                                SQLiteDataReader reader = command.ExecuteReader();
-                                if( !reader.HasRows )
+                                using (SQLiteDataReader reader = command.ExecuteReader())
                                 {
-                                    using( SQLiteCommand innercommand = new SQLiteCommand(connection))
+                                    if( !reader.HasRows )
                                     {
-                                        innercommand.CommandText = "INSERT INTO cities (cityName,region,state,country,latitude,longitude,accuweatherCode) ";
-                                        innercommand.CommandText += "VALUES (";
-                                        innercommand.CommandText += "@city,'',";
-                                        innercommand.CommandText += "@state,";
-                                        innercommand.CommandText += "@country,0.0,0.0,";
-                                        innercommand.CommandText += "@code);";
-                                        innercommand.Parameters.AddWithValue("@city", entry.cityName);
-                                        innercommand.Parameters.AddWithValue("@state", entry.state);
-                                        innercommand.Parameters.AddWithValue("@country", entry.country);
-                                        innercommand.Parameters.AddWithValue("@code", entry.accuweatherCode);
-                                        innercommand.ExecuteNonQuery();
+                                        using( SQLiteCommand innercommand = new SQLiteCommand(connection))
+                                        {
+                                            innercommand.CommandText = "INSERT INTO cities (cityName,region,state,country,latitude,longitude,accuweatherCode) ";
+                                            innercommand.CommandText += "VALUES (";
+                                            innercommand.CommandText += "@city,'',";
+                                            innercommand.CommandText += "@state,";
+                                            innercommand.CommandText += "@country,0.0,0.0,";
+                                            innercommand.CommandText += "@code);";
+                                            innercommand.Parameters.AddWithValue("@city", entry.cityName);
+                                            innercommand.Parameters.AddWithValue("@state", entry.state);
+                                            innercommand.Parameters.AddWithValue("@country", entry.country);
+                                            innercommand.Parameters.AddWithValue("@code", entry.accuweatherCode);
+                                            innercommand.ExecuteNonQuery();
+                                        }
                                     }
                                 }
                                 // Keeps the file's order so the restored list is shown in the same

@@ -32,8 +32,64 @@ namespace HTCWeatherMaster.Tests
         public void StartWithoutDatabaseSaysSo()
         {
             File.Delete(Db);
-            List<string> boxes = Boxes(() => Start());
-            Assert.Equal(new[] { "The Database file [" + Db + "] was not found!" }, boxes);
+            Start();
+            Assert.Equal(new[] { "The Database file [" + Db + "] was not found!" }, Shown);
+        }
+
+        // Job 3: ADD inserts with the built "NAM|" code or the typed zip code, in its sorted place;
+        // a code that exists inserts nothing.
+        [Fact]
+        public void AddUsInsertsTheCityInItsSortedPlace()
+        {
+            MainForm form = Start();
+            Get<ComboBox>(form, "tbCity").Text = "Durham";
+            Call(form, "AddButton_Click", null, EventArgs.Empty);
+            Get<ComboBox>(form, "tbCity").Text = "Cary";
+            Get<TextBox>(form, "tbZipCode").Text = "27511";
+            Call(form, "AddButton_Click", null, EventArgs.Empty);
+            Call(form, "AddButton_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "Cary|NC|United States|27511", "Durham|NC|United States|NAM|US|NC|DURHAM" },
+                Rows("SELECT cityName, state, country, accuweatherCode FROM cities WHERE cityName IN ('Durham', 'Cary') ORDER BY cityName"));
+            Assert.Equal(new[] { "Cary", "Charlotte", "Durham", "Raleigh", "Richmond" }, Column(Get<ListView>(form, "lvUSCities"), 1));
+            Assert.Empty(Shown);
+        }
+
+        [Fact]
+        public void AddUsWithoutCityIsRefused()
+        {
+            MainForm form = Start();
+            Call(form, "AddButton_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "Invalid City Name!" }, Shown);
+            Assert.Equal(5, Rows("SELECT * FROM cities").Count);
+        }
+
+        // Job 8, after a SET of a city that exists: the country reaches the database and both lists.
+        [Fact]
+        public void AddCountryAfterSetOfAnExistingCity()
+        {
+            MainForm form = Start();
+            Get<ComboBox>(form, "tbCity").Text = "Raleigh";
+            Get<TextBox>(form, "tbZipCode").Text = "27601";
+            Call(form, "SetButton_Click", null, EventArgs.Empty);
+            Assert.Equal("27601", CityList);
+            Get<TabControl>(form, "tabControl1").SelectedIndex = MainForm.PAGE_COUNTRY;
+            Get<TextBox>(form, "tbNewCountry").Text = "Germany";
+            Call(form, "AddButton_Click", null, EventArgs.Empty);
+            Assert.Contains("Germany", Rows("SELECT country FROM countries"));
+            Assert.Contains("Germany", Get<ListBox>(form, "lbCountry").Items.Cast<string>());
+            Assert.Contains("Germany", Get<ComboBox>(form, "cbACountry").Items.Cast<string>());
+            Assert.Empty(Shown);
+        }
+
+        [Fact]
+        public void AddCountryThatExistsIsRefused()
+        {
+            MainForm form = Start();
+            Get<TabControl>(form, "tabControl1").SelectedIndex = MainForm.PAGE_COUNTRY;
+            Get<TextBox>(form, "tbNewCountry").Text = "france";
+            Call(form, "AddButton_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "The Country you are trying to add already exists in the database." }, Shown);
+            Assert.Equal(3, Rows("SELECT country FROM countries").Count);
         }
 
         // Job 15: name, version, the placeholder picture and the help text from the resources.

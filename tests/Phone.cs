@@ -25,6 +25,11 @@ namespace HTCWeatherMaster.Tests
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
         readonly string home = Environment.CurrentDirectory;
         readonly List<Form> forms = new List<Form>();
+        readonly Timer boxes = new Timer { Interval = 50 };
+
+        /// <summary>The texts of the message boxes shown so far; each is answered with Answer.</summary>
+        protected readonly List<string> Shown = new List<string>();
+        protected DialogResult Answer = DialogResult.Yes;
 
         protected Phone()
         {
@@ -37,10 +42,21 @@ namespace HTCWeatherMaster.Tests
                     cmd.ExecuteNonQuery();
             }
             CityList = "";
+            boxes.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    if (f.GetType().Name == "MessageBoxForm" && f.Visible && f.DialogResult == DialogResult.None)
+                    {
+                        Shown.Add(Get<string>(f, "msgbox_text"));
+                        f.DialogResult = Answer;
+                    }
+            };
+            boxes.Start();
         }
 
         public void Dispose()
         {
+            boxes.Dispose();
             foreach (Form f in forms)
                 f.Dispose();
             string dir = Environment.CurrentDirectory;
@@ -75,27 +91,6 @@ namespace HTCWeatherMaster.Tests
         {
             Type t = o as Type ?? o.GetType();
             return t.GetMethod(name, Any).Invoke(o is Type ? null : o, args);
-        }
-
-        /// <summary>Runs the action, answering every message box it shows; returns their texts.</summary>
-        protected static List<string> Boxes(Action act, DialogResult answer = DialogResult.OK)
-        {
-            var texts = new List<string>();
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                        if (f.GetType().Name == "MessageBoxForm" && f.Visible && f.DialogResult == DialogResult.None)
-                        {
-                            texts.Add(Get<string>(f, "msgbox_text"));
-                            f.DialogResult = answer;
-                        }
-                };
-                timer.Start();
-                act();
-            }
-            return texts;
         }
 
         /// <summary>The rows of a query on the phone's database, their columns joined by "|".</summary>

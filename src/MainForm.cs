@@ -1134,18 +1134,18 @@ namespace HTCWeatherMaster
                 ListViewItem selitem = lvWorldCities.Items[lvWorldCities.SelectedIndices[0]];
                 if(selitem != null)
                 {
-                    this.tbAState.Text = selitem.SubItems[3].Text;
-                    this.tbACity.Text = selitem.SubItems[1].Text;
-                    this.tbACode.Text = selitem.SubItems[2].Text;
                     for(int i=0;i<cbACountry.Items.Count;i++)
                     {
                         string itemcomp = cbACountry.Items[i].ToString();
                         if(itemcomp == selitem.SubItems[0].Text)
                         {
                             cbACountry.SelectedIndex = i;
-                            return;
+                            break;
                         }
                     }
+                    this.tbAState.Text = selitem.SubItems[3].Text;
+                    this.tbACity.Text = selitem.SubItems[1].Text;
+                    this.tbACode.Text = selitem.SubItems[2].Text;
                 }
             }
         }

@@ -82,6 +82,18 @@ namespace HTCWeatherMaster.Tests
             return form;
         }
 
+        /// <summary>Runs a menu, context-menu or button handler of the form, as its click does.</summary>
+        protected static void Click(MainForm form, string handler)
+        {
+            Call(form, handler, null, EventArgs.Empty);
+        }
+
+        protected static void Page(MainForm form, int page)
+        {
+            Get<TabControl>(form, "tabControl1").SelectedIndex = page;
+            Application.DoEvents();
+        }
+
         protected static T Get<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, Any).GetValue(o);

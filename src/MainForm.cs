@@ -838,6 +838,10 @@ namespace HTCWeatherMaster
             catch
             {
             }
+
+            // Under Mono a ListView keeps no selection before its handle exists, and DeleteUS and
+            // DeleteWorldWide select a Current row while the Current page may not have been shown.
+            IntPtr currentHandle = this.lvCurrentCities.Handle;
         }
 
         public void InitDatabase()
@@ -1386,8 +1390,9 @@ namespace HTCWeatherMaster
                     LockDB();
                 }
                 // The view is cleaned to match the delete, and the Current list is reloaded
-                // because its codes may now have no matching city.
-                foreach( ListViewItem witem in lvWorldCities.Items )
+                // because its codes may now have no matching city. A copy of the items is walked,
+                // since under Mono removing from the list itself skips the next row.
+                foreach( ListViewItem witem in new System.Collections.ArrayList(lvWorldCities.Items) )
                 {
                     if(witem.SubItems[0].Text == country)
                     {
@@ -1395,6 +1400,7 @@ namespace HTCWeatherMaster
                     }
                 }
                 this.lbCountry.Items.RemoveAt(selindex);
+                this.cbACountry.Items.Remove(country);
                 this.tbNewCountry.Text = "";
                 LoadCurrentList();
             }

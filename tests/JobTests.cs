@@ -3,12 +3,23 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using Xunit;
 
 namespace HTCWeatherMaster.Tests
 {
     public class JobTests : Phone
     {
+        const string CardXml = "<ArrayOfCityDBEntry>"
+            + "<CityDBEntry><cityName>Lyon</cityName><state /><country>France</country><accuweatherCode>EUR|FR|LYON</accuweatherCode></CityDBEntry>"
+            + "<CityDBEntry><cityName>Paris</cityName><state /><country>France</country><accuweatherCode>EUR|FR|FR012|PARIS</accuweatherCode></CityDBEntry>"
+            + "</ArrayOfCityDBEntry>";
+
+        static void RunProgram(string arg)
+        {
+            typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { new[] { arg } });
+        }
+
         // Job 1: the start loads countries, both city lists and the Current list, then shows the
         // United States page with NORTH CAROLINA chosen.
         [Fact]
@@ -50,7 +61,6 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal("NORTH CAROLINA (NC)", state.Text);
             Assert.Equal("Raleigh", Get<ComboBox>(form, "tbCity").Text);
             Assert.Equal("27601", Get<TextBox>(form, "tbZipCode").Text);
-            list.SelectedItems.Clear();
             Select(list, 1, "Durham");
             Assert.Equal("Durham", Get<ComboBox>(form, "tbCity").Text);
             Assert.Equal("", Get<TextBox>(form, "tbZipCode").Text);
@@ -201,6 +211,215 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal(3, Rows("SELECT country FROM countries").Count);
         }
 
+        // Job 9, US page: after Yes, the city leaves the database, both lists and the Current list.
+        [Fact]
+        public void DeleteUsRemovesTheCityEverywhere()
+        {
+            MainForm form = Start("28202,27601,23219");
+            Select(Get<ListView>(form, "lvUSCities"), 1, "Raleigh");
+            Click(form, "DELButton_Click");
+            Assert.Single(Shown);
+            Assert.Empty(Rows("SELECT * FROM cities WHERE cityName = 'Raleigh'"));
+            Assert.DoesNotContain("Raleigh", Column(Get<ListView>(form, "lvUSCities"), 1));
+            Assert.DoesNotContain("Raleigh", Column(Get<ListView>(form, "lvWorldCities"), 1));
+            Assert.Equal("28202,23219", CityList);
+            Assert.Equal(new[] { "Charlotte", "Richmond" }, Column(Get<ListView>(form, "lvCurrentCities"), 0));
+        }
+
+        [Fact]
+        public void DeleteAnsweredNoKeepsTheCity()
+        {
+            Answer = DialogResult.No;
+            MainForm form = Start();
+            Select(Get<ListView>(form, "lvUSCities"), 1, "Raleigh");
+            Click(form, "DELButton_Click");
+            Assert.Single(Shown);
+            Assert.Single(Rows("SELECT * FROM cities WHERE cityName = 'Raleigh'"));
+            Assert.Contains("Raleigh", Column(Get<ListView>(form, "lvUSCities"), 1));
+        }
+
+        // Job 9, World-Wide page: a city outside the US goes; a US row is sent to the US page.
+        [Fact]
+        public void DeleteWorldWideRemovesOnlyCitiesOutsideTheUs()
+        {
+            MainForm form = Start("EUR|FR|FR012|PARIS,27601");
+            Page(form, MainForm.PAGE_WORLDWIDE);
+            ListView list = Get<ListView>(form, "lvWorldCities");
+            Select(list, 1, "Paris");
+            Click(form, "DELButton_Click");
+            Assert.Empty(Rows("SELECT * FROM cities WHERE cityName = 'Paris'"));
+            Assert.DoesNotContain("Paris", Column(list, 1));
+            Assert.Equal("27601", CityList);
+            Select(list, 1, "Raleigh");
+            Shown.Clear();
+            Click(form, "DELButton_Click");
+            Assert.Equal("Please use the US Cities tab to delete US Cities", Shown.Last());
+            Assert.Single(Rows("SELECT * FROM cities WHERE cityName = 'Raleigh'"));
+        }
+
+        // Job 9, Countries page: the country and its cities go; United States is refused.
+        [Fact]
+        public void DeleteCountryRemovesItsCities()
+        {
+            Rows("INSERT INTO cities VALUES ('Lyon', '', '', 'France', 0, 0, 'EUR|FR|LYON')");
+            MainForm form = Start("EUR|FR|FR012|PARIS,27601");
+            Page(form, MainForm.PAGE_COUNTRY);
+            ListBox countries = Get<ListBox>(form, "lbCountry");
+            countries.SelectedItem = "France";
+            Click(form, "DELButton_Click");
+            Assert.Single(Shown);
+            Assert.Equal(new[] { "United States", "Japan" }, Rows("SELECT country FROM countries"));
+            Assert.Empty(Rows("SELECT * FROM cities WHERE country = 'France'"));
+            Assert.Equal(new[] { "Japan", "United States" }, countries.Items.Cast<string>());
+            Assert.DoesNotContain("France", Get<ComboBox>(form, "cbACountry").Items.Cast<string>());
+            Assert.Equal(new[] { "Tokyo", "Charlotte", "Raleigh", "Richmond" }, Column(Get<ListView>(form, "lvWorldCities"), 1));
+            Assert.Equal(new[] { "Raleigh" }, Column(Get<ListView>(form, "lvCurrentCities"), 0));
+            countries.SelectedItem = "United States";
+            Click(form, "DELButton_Click");
+            Assert.Equal("Don't think so dude!", Shown.Last());
+            Assert.Equal(3, Rows("SELECT * FROM cities WHERE country = 'United States'").Count);
+        }
+
+        // Job 10: UP and DOWN move the selected city and Weather.CityList follows; DELETE removes
+        // one code, DELETE ALL empties the list, the cities staying in the database.
+        [Fact]
+        public void CurrentPageMovesAndDeletes()
+        {
+            MainForm form = Start("28202,27601,23219");
+            Page(form, MainForm.PAGE_CURRENT);
+            Assert.Equal("UP", Get<MenuItem>(form, "AddButton").Text);
+            Assert.Equal("DOWN", Get<MenuItem>(form, "SetButton").Text);
+            ListView current = Get<ListView>(form, "lvCurrentCities");
+            Select(current, 0, "Raleigh");
+            Click(form, "AddButton_Click");
+            Assert.Equal("27601,28202,23219", CityList);
+            Select(current, 0, "Charlotte");
+            Click(form, "SetButton_Click");
+            Assert.Equal("27601,23219,28202", CityList);
+            Assert.Equal(new[] { "Raleigh", "Richmond", "Charlotte" }, Column(current, 0));
+            Select(current, 0, "Richmond");
+            Click(form, "CurDeleteClicked");
+            Assert.Equal("27601,28202", CityList);
+            Assert.Equal(new[] { "Raleigh", "Charlotte" }, Column(current, 0));
+            Click(form, "CurDeleteAllClicked");
+            Assert.Equal("", CityList);
+            Assert.Empty(current.Items);
+            Assert.Equal(5, Rows("SELECT * FROM cities").Count);
+        }
+
+        [Fact]
+        public void CurrentListKeepsItsEndsAndUnknownCodes()
+        {
+            MainForm form = Start("99999,28202,27601");
+            Page(form, MainForm.PAGE_CURRENT);
+            ListView current = Get<ListView>(form, "lvCurrentCities");
+            Assert.Equal(new[] { "Charlotte", "Raleigh" }, Column(current, 0));
+            Select(current, 0, "Charlotte");
+            Click(form, "AddButton_Click");
+            Assert.Equal("99999,28202,27601", CityList);
+            Select(current, 0, "Raleigh");
+            Click(form, "SetButton_Click");
+            Assert.Equal("99999,28202,27601", CityList);
+        }
+
+        // Job 11: the Current cities, in their order, go to the storage card file.
+        [Fact]
+        public void SaveWritesTheCurrentCitiesToTheCard()
+        {
+            MainForm form = Start("EUR|FR|FR012|PARIS,27601");
+            Click(form, "btnSave_Click");
+            Assert.Empty(Shown);
+            List<CityDBEntry> saved;
+            using (var reader = new StreamReader(Card))
+                saved = (List<CityDBEntry>)new XmlSerializer(typeof(List<CityDBEntry>)).Deserialize(reader);
+            Assert.Equal(new[] { "Paris||France|EUR|FR|FR012|PARIS", "Raleigh|NC|United States|27601" },
+                saved.Select(c => c.cityName + "|" + c.state + "|" + c.country + "|" + c.accuweatherCode));
+        }
+
+        [Fact]
+        public void SaveWithEmptyCurrentListIsRefused()
+        {
+            MainForm form = Start();
+            Click(form, "btnSave_Click");
+            Assert.Equal(new[] { "You need to select at least one city before creating the save file." }, Shown);
+            Assert.False(File.Exists(Card));
+        }
+
+        // Job 12: the card's cities that the database lacks are inserted, all their codes appended
+        // to the Current list, and the lists reloaded.
+        [Fact]
+        public void RestoreAddsTheCardsCities()
+        {
+            MainForm form = Start("27601");
+            File.WriteAllText(Card, CardXml);
+            Click(form, "btnRestore_Click");
+            Assert.Empty(Shown);
+            Assert.Equal(new[] { "Lyon||France|EUR|FR|LYON", "Paris||France|EUR|FR|FR012|PARIS" },
+                Rows("SELECT cityName, state, country, accuweatherCode FROM cities WHERE country = 'France' ORDER BY cityName"));
+            Assert.Equal("27601,EUR|FR|LYON,EUR|FR|FR012|PARIS", CityList);
+            Assert.Equal(new[] { "Raleigh", "Lyon", "Paris" }, Column(Get<ListView>(form, "lvCurrentCities"), 0));
+            Assert.Contains("Lyon", Column(Get<ListView>(form, "lvWorldCities"), 1));
+        }
+
+        [Fact]
+        public void RestoreWithoutCardSaysSo()
+        {
+            MainForm form = Start();
+            Click(form, "btnRestore_Click");
+            Assert.Equal(new[] { Card + " does not exist!" }, Shown);
+            Assert.Equal("", CityList);
+        }
+
+        // Job 13: with the card there, -cooked restores it and exits without the startup entry.
+        [Fact]
+        public void CookedWithCardRestoresIt()
+        {
+            File.WriteAllText(Card, CardXml);
+            RunProgram("-cooked");
+            Assert.Equal("EUR|FR|LYON,EUR|FR|FR012|PARIS", CityList);
+            Assert.Single(Rows("SELECT * FROM cities WHERE cityName = 'Lyon'"));
+            Assert.False(File.Exists(Link));
+            Assert.Empty(Application.OpenForms);
+        }
+
+        // Job 14: -firststart deletes the startup entry, then opens the window as at the start.
+        [Fact]
+        public void FirstStartDeletesTheEntryAndOpens()
+        {
+            File.WriteAllText(Link, "41#x");
+            string state = null;
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    MainForm form = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+                    if (form == null || Get<Timer>(form, "LoadTimer").Enabled)
+                        return;
+                    state = Get<ComboBox>(form, "cbState").Text + "|" + File.Exists(Link);
+                    form.Close();
+                };
+                timer.Start();
+                RunProgram("-firststart");
+            }
+            Assert.Equal("NORTH CAROLINA (NC)|False", state);
+        }
+
+        // Job 16: the keyboard is up while the City or Zip Code box has the focus.
+        [Fact]
+        public void KeyboardFollowsTheFocus()
+        {
+            MainForm form = Start();
+            Get<ComboBox>(form, "tbCity").Focus();
+            Application.DoEvents();
+            Assert.True(Sip.Visible);
+            Get<ListView>(form, "lvUSCities").Focus();
+            Application.DoEvents();
+            Assert.False(Sip.Visible);
+            Get<TextBox>(form, "tbZipCode").Focus();
+            Application.DoEvents();
+            Assert.True(Sip.Visible);
+        }
+
         // Job 15: name, version, the placeholder picture and the help text from the resources.
         [Fact]
         public void AboutPageShowsItsResources()
@@ -219,10 +438,10 @@ namespace HTCWeatherMaster.Tests
         public void CookedWithoutCardWritesTheStartupEntryOnce()
         {
             string command = @"\Windows\HTCWeatherMaster.exe -firststart";
-            typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "-cooked" } });
+            RunProgram("-cooked");
             Assert.Equal(command.Length + "#" + command + Environment.NewLine, File.ReadAllText(Link));
             File.WriteAllText(Link, "kept");
-            typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "-cooked" } });
+            RunProgram("-cooked");
             Assert.Equal("kept", File.ReadAllText(Link));
             Assert.Empty(Application.OpenForms);
         }

@@ -127,6 +127,7 @@ namespace HTCWeatherMaster.Tests
 
         protected static void Select(ListView lv, int sub, string text)
         {
+            lv.SelectedItems.Clear();
             lv.Items.Cast<ListViewItem>().First(i => i.SubItems[sub].Text == text).Selected = true;
             Application.DoEvents();
         }

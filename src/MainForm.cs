@@ -838,10 +838,6 @@ namespace HTCWeatherMaster
             catch
             {
             }
-
-            // Under Mono a ListView keeps no selection before its handle exists, and DeleteUS and
-            // DeleteWorldWide select a Current row while the Current page may not have been shown.
-            IntPtr currentHandle = this.lvCurrentCities.Handle;
         }
 
         public void InitDatabase()

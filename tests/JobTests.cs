@@ -217,7 +217,7 @@ namespace HTCWeatherMaster.Tests
         {
             MainForm form = Start("28202,27601,23219");
             Select(Get<ListView>(form, "lvUSCities"), 1, "Raleigh");
-            Click(form, "DELButton_Click");
+            Delete(form);
             Assert.Single(Shown);
             Assert.Empty(Rows("SELECT * FROM cities WHERE cityName = 'Raleigh'"));
             Assert.DoesNotContain("Raleigh", Column(Get<ListView>(form, "lvUSCities"), 1));
@@ -232,7 +232,7 @@ namespace HTCWeatherMaster.Tests
             Answer = DialogResult.No;
             MainForm form = Start();
             Select(Get<ListView>(form, "lvUSCities"), 1, "Raleigh");
-            Click(form, "DELButton_Click");
+            Delete(form);
             Assert.Single(Shown);
             Assert.Single(Rows("SELECT * FROM cities WHERE cityName = 'Raleigh'"));
             Assert.Contains("Raleigh", Column(Get<ListView>(form, "lvUSCities"), 1));
@@ -246,13 +246,13 @@ namespace HTCWeatherMaster.Tests
             Page(form, MainForm.PAGE_WORLDWIDE);
             ListView list = Get<ListView>(form, "lvWorldCities");
             Select(list, 1, "Paris");
-            Click(form, "DELButton_Click");
+            Delete(form);
             Assert.Empty(Rows("SELECT * FROM cities WHERE cityName = 'Paris'"));
             Assert.DoesNotContain("Paris", Column(list, 1));
             Assert.Equal("27601", CityList);
             Select(list, 1, "Raleigh");
             Shown.Clear();
-            Click(form, "DELButton_Click");
+            Delete(form);
             Assert.Equal("Please use the US Cities tab to delete US Cities", Shown.Last());
             Assert.Single(Rows("SELECT * FROM cities WHERE cityName = 'Raleigh'"));
         }
@@ -266,7 +266,7 @@ namespace HTCWeatherMaster.Tests
             Page(form, MainForm.PAGE_COUNTRY);
             ListBox countries = Get<ListBox>(form, "lbCountry");
             countries.SelectedItem = "France";
-            Click(form, "DELButton_Click");
+            Delete(form);
             Assert.Single(Shown);
             Assert.Equal(new[] { "United States", "Japan" }, Rows("SELECT country FROM countries"));
             Assert.Empty(Rows("SELECT * FROM cities WHERE country = 'France'"));
@@ -275,7 +275,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal(new[] { "Tokyo", "Charlotte", "Raleigh", "Richmond" }, Column(Get<ListView>(form, "lvWorldCities"), 1));
             Assert.Equal(new[] { "Raleigh" }, Column(Get<ListView>(form, "lvCurrentCities"), 0));
             countries.SelectedItem = "United States";
-            Click(form, "DELButton_Click");
+            Delete(form);
             Assert.Equal("Don't think so dude!", Shown.Last());
             Assert.Equal(3, Rows("SELECT * FROM cities WHERE country = 'United States'").Count);
         }

@@ -88,6 +88,14 @@ namespace HTCWeatherMaster.Tests
             Call(form, handler, null, EventArgs.Empty);
         }
 
+        /// <summary>Clicks Delete in the lists' context menu.</summary>
+        protected static void Delete(MainForm form)
+        {
+            // Opening the context menu, which a test can't do, makes the Current list's handle.
+            IntPtr handle = Get<ListView>(form, "lvCurrentCities").Handle;
+            Click(form, "DELButton_Click");
+        }
+
         protected static void Page(MainForm form, int page)
         {
             Get<TabControl>(form, "tabControl1").SelectedIndex = page;

@@ -1175,8 +1175,8 @@ namespace HTCWeatherMaster
 
         /// <summary>
         /// Removes the selected city's code from Weather.CityList, then rebuilds the view from the
-        /// registry. "code," is tried before the bare code so a middle entry takes its separator
-        /// with it: removing B from "A,B,C" gives "A,C".
+        /// registry. The code is matched between commas, so a code that is part of another stays and
+        /// no separator is left over: removing B from "A,B,C" gives "A,C", and C from "A,C" gives "A".
         /// </summary>
         private void DeleteCurrent()
         {
@@ -1187,17 +1187,10 @@ namespace HTCWeatherMaster
                 RegistryKey RKey = Registry.CurrentUser.CreateSubKey(@"Software\HTC\Manila");
                 if(RKey != null)
                 {
-                    string CurCityList = RKey.GetValue("Weather.CityList").ToString();
-                    if(CurCityList.Contains(CurWOECode))
+                    string CurCityList = "," + RKey.GetValue("Weather.CityList").ToString() + ",";
+                    if(CurCityList.Contains("," + CurWOECode + ","))
                     {
-                        if(CurCityList.Contains(CurWOECode+","))
-                        {
-                            CurCityList = CurCityList.Replace(CurWOECode+",","");
-                        }
-                        else
-                        {
-                            CurCityList = CurCityList.Replace(CurWOECode,"");
-                        }
+                        CurCityList = CurCityList.Replace("," + CurWOECode + ",", ",").Trim(',');
                         RKey.SetValue("Weather.CityList",CurCityList);
                         LoadCurrentList();
                     }
@@ -1224,9 +1217,10 @@ namespace HTCWeatherMaster
                 {
                     UnlockDB();
                     connection.Open();
-                    for( int i=0;i<lvUSCities.SelectedIndices.Count;++i)
+                    // Each deleted row leaves the selection, so the first selected row is the next one.
+                    while( lvUSCities.SelectedIndices.Count > 0 )
                     {
-                        ListViewItem selitem = lvUSCities.Items[ lvUSCities.SelectedIndices[i]];
+                        ListViewItem selitem = lvUSCities.Items[ lvUSCities.SelectedIndices[0]];
                         string code = selitem.SubItems[2].Text;
                         cityname = selitem.SubItems[1].Text;
                         using (SQLiteCommand command = new SQLiteCommand(connection))
@@ -1287,9 +1281,10 @@ namespace HTCWeatherMaster
                 {
                     UnlockDB();
                     connection.Open();
-                    for( int i=0;i<lvWorldCities.SelectedIndices.Count;++i)
+                    // Each deleted row leaves the selection, so the first selected row is the next one.
+                    while( lvWorldCities.SelectedIndices.Count > 0 )
                     {
-                        ListViewItem selitem = lvWorldCities.Items[ lvWorldCities.SelectedIndices[i]];
+                        ListViewItem selitem = lvWorldCities.Items[ lvWorldCities.SelectedIndices[0]];
                         // US cities must be deleted from the US tab, which also removes them from
                         // lvWorldCities.
                         if(selitem.SubItems[0].Text == "United States")
@@ -1432,10 +1427,10 @@ namespace HTCWeatherMaster
 
         /// <summary>
         /// Appends one code to the comma-separated Weather.CityList value. The order of that list
-        /// is the order the cities are shown. The code is added only when the current string does
-        /// not already contain it as a substring, so repeated SET clicks do not add it twice. Given
-        /// an empty list and "X", the result is "X". Given "A,B" and "X", the result is "A,B,X".
-        /// DoRestore also passes a whole comma-joined list here in one call.
+        /// is the order the cities are shown. The code is added only when the list does not already
+        /// hold it between commas, so repeated SET clicks do not add it twice, and a code that is
+        /// part of another is still added. Given an empty list and "X", the result is "X". Given
+        /// "A,B" and "X", the result is "A,B,X".
         /// </summary>
         private static void SetCurrent( string AccuWeatherCode)
         {
@@ -1443,7 +1438,7 @@ namespace HTCWeatherMaster
             if(RKey != null)
             {
                 string CurWOECode = RKey.GetValue("Weather.CityList").ToString();
-                if(!CurWOECode.Contains(AccuWeatherCode))
+                if(!("," + CurWOECode + ",").Contains("," + AccuWeatherCode + ","))
                 {
                     if (CurWOECode != "")
                     {
@@ -1543,6 +1538,8 @@ namespace HTCWeatherMaster
                         {
                             lvUSCities.Items.Add(nitem);
                         }
+                        // US rows also stand in lvWorldCities, so the city is appended there too.
+                        lvWorldCities.Items.Add(new ListViewItem(new String[] { Country, CityName, LocationCode, State }));
                     }
                     LockDB();
                 }
@@ -1686,6 +1683,12 @@ namespace HTCWeatherMaster
         private void AddCountry()
         {
             string Country = this.tbNewCountry.Text;
+            if( Country == "" )
+            {
+                MessageBox.Show("Invalid Country!");
+                this.tbNewCountry.Focus();
+                return;
+            }
             Hourglass(true);
             try
             {
@@ -1918,7 +1921,11 @@ namespace HTCWeatherMaster
                     MessageBox.Show("An error ("+ex.ToString()+") occured trying to populate the weather database.");
                     return false;
                 }
-                SetCurrent(codes);
+                // Each code is set on its own, so codes already in the list are not added again.
+                foreach( string code in codes.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries) )
+                {
+                    SetCurrent(code);
+                }
             }
             return true;
         }
@@ -2000,6 +2007,14 @@ namespace HTCWeatherMaster
                 RegistryKey RKey = Registry.CurrentUser.CreateSubKey(@"Software\HTC\Manila");
                 if(RKey != null)
                 {
+                    // Codes with no city are not in the view, so they are kept after the shown ones.
+                    foreach( string code in RKey.GetValue("Weather.CityList").ToString().Split(','))
+                    {
+                        if( code != "" && GetCityForAccuWeatherCode(code) == "" )
+                        {
+                            WOECode += "," + code;
+                        }
+                    }
                     RKey.SetValue("Weather.CityList", WOECode);
                     LoadCurrentList();
                 }
@@ -2025,6 +2040,14 @@ namespace HTCWeatherMaster
                 RegistryKey RKey = Registry.CurrentUser.CreateSubKey(@"Software\HTC\Manila");
                 if(RKey != null)
                 {
+                    // Codes with no city are not in the view, so they are kept after the shown ones.
+                    foreach( string code in RKey.GetValue("Weather.CityList").ToString().Split(','))
+                    {
+                        if( code != "" && GetCityForAccuWeatherCode(code) == "" )
+                        {
+                            WOECode += "," + code;
+                        }
+                    }
                     RKey.SetValue("Weather.CityList", WOECode);
                     LoadCurrentList();
                 }

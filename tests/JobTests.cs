@@ -93,15 +93,16 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal(5, Rows("SELECT * FROM cities").Count);
         }
 
-        // Job 4: SET adds the new city and appends its code once to the Current list.
+        // Job 4: SET adds the new city and appends its code once to the Current list, even where
+        // another listed code begins with it.
         [Fact]
         public void SetUsAddsTheCityAndShowsIt()
         {
-            MainForm form = Start("27601");
+            MainForm form = Start("NAM|US|NC|DURHAM HEIGHTS,27601");
             Get<ComboBox>(form, "tbCity").Text = "Durham";
             Click(form, "SetButton_Click");
             Click(form, "SetButton_Click");
-            Assert.Equal("27601,NAM|US|NC|DURHAM", CityList);
+            Assert.Equal("NAM|US|NC|DURHAM HEIGHTS,27601,NAM|US|NC|DURHAM", CityList);
             Assert.Single(Rows("SELECT * FROM cities WHERE accuweatherCode = 'NAM|US|NC|DURHAM'"));
             Assert.Equal(new[] { "Raleigh", "Durham" }, Column(Get<ListView>(form, "lvCurrentCities"), 0));
             Assert.Empty(Shown);
@@ -224,6 +225,12 @@ namespace HTCWeatherMaster.Tests
             Assert.DoesNotContain("Raleigh", Column(Get<ListView>(form, "lvWorldCities"), 1));
             Assert.Equal("28202,23219", CityList);
             Assert.Equal(new[] { "Charlotte", "Richmond" }, Column(Get<ListView>(form, "lvCurrentCities"), 0));
+            ListView list = Get<ListView>(form, "lvUSCities");
+            Select(list, 1, "Charlotte");
+            list.Items[1].Selected = true;
+            Delete(form);
+            Assert.Empty(list.Items);
+            Assert.Equal("", CityList);
         }
 
         [Fact]
@@ -246,9 +253,10 @@ namespace HTCWeatherMaster.Tests
             Page(form, MainForm.PAGE_WORLDWIDE);
             ListView list = Get<ListView>(form, "lvWorldCities");
             Select(list, 1, "Paris");
+            list.Items[1].Selected = true;
             Delete(form);
-            Assert.Empty(Rows("SELECT * FROM cities WHERE cityName = 'Paris'"));
-            Assert.DoesNotContain("Paris", Column(list, 1));
+            Assert.Empty(Rows("SELECT * FROM cities WHERE cityName IN ('Paris', 'Tokyo')"));
+            Assert.Equal(new[] { "Charlotte", "Raleigh", "Richmond" }, Column(list, 1));
             Assert.Equal("27601", CityList);
             Select(list, 1, "Raleigh");
             Shown.Clear();
@@ -310,16 +318,22 @@ namespace HTCWeatherMaster.Tests
         [Fact]
         public void CurrentListKeepsItsEndsAndUnknownCodes()
         {
-            MainForm form = Start("99999,28202,27601");
+            MainForm form = Start("99999,128202,28202,27601");
             Page(form, MainForm.PAGE_CURRENT);
             ListView current = Get<ListView>(form, "lvCurrentCities");
             Assert.Equal(new[] { "Charlotte", "Raleigh" }, Column(current, 0));
             Select(current, 0, "Charlotte");
             Click(form, "AddButton_Click");
-            Assert.Equal("99999,28202,27601", CityList);
+            Assert.Equal("99999,128202,28202,27601", CityList);
             Select(current, 0, "Raleigh");
             Click(form, "SetButton_Click");
-            Assert.Equal("99999,28202,27601", CityList);
+            Assert.Equal("99999,128202,28202,27601", CityList);
+            Select(current, 0, "Charlotte");
+            Click(form, "CurDeleteClicked");
+            Assert.Equal("99999,128202,27601", CityList);
+            Select(current, 0, "Raleigh");
+            Click(form, "CurDeleteClicked");
+            Assert.Equal("99999,128202", CityList);
         }
 
         // Job 11: the Current cities, in their order, go to the storage card file.
@@ -345,8 +359,8 @@ namespace HTCWeatherMaster.Tests
             Assert.False(File.Exists(Card));
         }
 
-        // Job 12: the card's cities that the database lacks are inserted, all their codes appended
-        // to the Current list, and the lists reloaded.
+        // Job 12: the card's cities that the database lacks are inserted, their codes that the
+        // Current list lacks appended, and the lists reloaded.
         [Fact]
         public void RestoreAddsTheCardsCities()
         {

@@ -1868,7 +1868,7 @@ namespace HTCWeatherMaster
         /// <summary>
         /// Static so it can run without the form. It returns true when there is no file to load,
         /// and false only when a database error occurs. Cities already present are not inserted
-        /// again, but their codes are still added to the shown list.
+        /// again, but their codes are still added to the shown list where it lacks them.
         /// </summary>
         public static bool DoRestore()
         {

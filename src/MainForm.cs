@@ -748,10 +748,9 @@ namespace HTCWeatherMaster
         public MainForm()
         {
             InitializeComponent();
-            // Starts on the About page (index 5) so the loading label and progress bar are on
-            // screen while LoadTimer_Tick fills the lists. LoadTimer_Tick then moves to the US
-            // page.
-            this.tabControl1.SelectedIndex = 5;
+            // Starts on the About page so the loading label and progress bar are on screen while
+            // LoadTimer_Tick fills the lists. LoadTimer_Tick then moves to the US page.
+            this.tabControl1.SelectedIndex = PAGE_ABOUT;
         }
 
         /// <summary>

@@ -2068,7 +2068,6 @@ namespace HTCWeatherMaster
             RegistryKey RKey = Registry.CurrentUser.CreateSubKey(@"Software\HTC\Manila");
             if(RKey != null)
             {
-                string CurCityList = RKey.GetValue("Weather.CityList").ToString();
                 RKey.SetValue("Weather.CityList","");
             }
        }

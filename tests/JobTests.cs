@@ -20,7 +20,7 @@ namespace HTCWeatherMaster.Tests
             typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { new[] { arg } });
         }
 
-        // Job 1: the start loads countries, both city lists and the Current list, then shows the
+        // The start loads countries, both city lists and the Current list, then shows the
         // United States page with NORTH CAROLINA chosen.
         [Fact]
         public void StartLoadsTheListsAndShowsNorthCarolina()
@@ -47,7 +47,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal(new[] { "The Database file [" + Db + "] was not found!" }, Shown);
         }
 
-        // Job 2: a state fills the City box; a row fills state, city and zip, blank for "NAM|" codes.
+        // A state fills the City box; a row fills state, city and zip, blank for "NAM|" codes.
         [Fact]
         public void BrowseUsFillsTheFields()
         {
@@ -66,7 +66,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal("", Get<TextBox>(form, "tbZipCode").Text);
         }
 
-        // Job 3: ADD inserts with the built "NAM|" code or the typed zip code, in its sorted place;
+        // ADD inserts with the built "NAM|" code or the typed zip code, in its sorted place;
         // a code that exists inserts nothing.
         [Fact]
         public void AddUsInsertsTheCityInItsSortedPlace()
@@ -93,7 +93,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal(5, Rows("SELECT * FROM cities").Count);
         }
 
-        // Job 4: SET adds the new city and appends its code once to the Current list, even where
+        // SET adds the new city and appends its code once to the Current list, even where
         // another listed code begins with it.
         [Fact]
         public void SetUsAddsTheCityAndShowsIt()
@@ -108,7 +108,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Empty(Shown);
         }
 
-        // Job 5: a country enables and clears the fields; a row fills state, city, code and country.
+        // A country enables and clears the fields; a row fills state, city, code and country.
         [Fact]
         public void BrowseWorldWideFillsTheFields()
         {
@@ -128,7 +128,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal("Japan", country.Text);
         }
 
-        // Job 6: ADD puts the city into the database and its country's place in the list; a US city
+        // ADD puts the city into the database and its country's place in the list; a US city
         // also goes into the US list.
         [Fact]
         public void AddWorldWideInsertsInBothLists()
@@ -169,7 +169,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal(5, Rows("SELECT * FROM cities").Count);
         }
 
-        // Job 7: SET on World-Wide appends the chosen city's code to the Current list.
+        // SET on World-Wide appends the chosen city's code to the Current list.
         [Fact]
         public void SetWorldWideShowsTheCity()
         {
@@ -183,7 +183,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Empty(Shown);
         }
 
-        // Job 8, after a SET of a city that exists: the country reaches the database and both lists.
+        // After a SET of a city that exists, an added country reaches the database and both lists.
         [Fact]
         public void AddCountryAfterSetOfAnExistingCity()
         {
@@ -212,7 +212,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal(3, Rows("SELECT country FROM countries").Count);
         }
 
-        // Job 9, US page: after Yes, the city leaves the database, both lists and the Current list.
+        // US page: after Yes, the city leaves the database, both lists and the Current list.
         [Fact]
         public void DeleteUsRemovesTheCityEverywhere()
         {
@@ -245,7 +245,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Contains("Raleigh", Column(Get<ListView>(form, "lvUSCities"), 1));
         }
 
-        // Job 9, World-Wide page: a city outside the US goes; a US row is sent to the US page.
+        // World-Wide page: a city outside the US goes; a US row is sent to the US page.
         [Fact]
         public void DeleteWorldWideRemovesOnlyCitiesOutsideTheUs()
         {
@@ -265,7 +265,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Single(Rows("SELECT * FROM cities WHERE cityName = 'Raleigh'"));
         }
 
-        // Job 9, Countries page: the country and its cities go; United States is refused.
+        // Countries page: the country and its cities go; United States is refused.
         [Fact]
         public void DeleteCountryRemovesItsCities()
         {
@@ -288,7 +288,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal(3, Rows("SELECT * FROM cities WHERE country = 'United States'").Count);
         }
 
-        // Job 10: UP and DOWN move the selected city and Weather.CityList follows; DELETE removes
+        // UP and DOWN move the selected city and Weather.CityList follows; DELETE removes
         // one code, DELETE ALL empties the list, the cities staying in the database.
         [Fact]
         public void CurrentPageMovesAndDeletes()
@@ -336,7 +336,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal("99999,128202", CityList);
         }
 
-        // Job 11: the Current cities, in their order, go to the storage card file.
+        // The Current cities, in their order, go to the storage card file.
         [Fact]
         public void SaveWritesTheCurrentCitiesToTheCard()
         {
@@ -359,7 +359,7 @@ namespace HTCWeatherMaster.Tests
             Assert.False(File.Exists(Card));
         }
 
-        // Job 12: the card's cities that the database lacks are inserted, their codes that the
+        // The card's cities that the database lacks are inserted, their codes that the
         // Current list lacks appended, and the lists reloaded.
         [Fact]
         public void RestoreAddsTheCardsCities()
@@ -384,7 +384,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal("", CityList);
         }
 
-        // Job 13: with the card there, -cooked restores it and exits without the startup entry.
+        // With the card there, -cooked restores it and exits without the startup entry.
         [Fact]
         public void CookedWithCardRestoresIt()
         {
@@ -396,7 +396,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Empty(Application.OpenForms);
         }
 
-        // Job 14: -firststart deletes the startup entry, then opens the window as at the start.
+        // -firststart deletes the startup entry, then opens the window as at the start.
         [Fact]
         public void FirstStartDeletesTheEntryAndOpens()
         {
@@ -418,7 +418,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal("NORTH CAROLINA (NC)|False", state);
         }
 
-        // Job 16: the keyboard is up while the City or Zip Code box has the focus.
+        // The keyboard is up while the City or Zip Code box has the focus.
         [Fact]
         public void KeyboardFollowsTheFocus()
         {
@@ -434,7 +434,7 @@ namespace HTCWeatherMaster.Tests
             Assert.True(Sip.Visible);
         }
 
-        // Job 15: name, version, the placeholder picture and the help text from the resources.
+        // Name, version, the placeholder picture and the help text from the resources.
         [Fact]
         public void AboutPageShowsItsResources()
         {
@@ -447,7 +447,7 @@ namespace HTCWeatherMaster.Tests
             Assert.Equal("Version 1.3", Get<Label>(form, "label13").Text);
         }
 
-        // Job 13: without the storage card file, -cooked writes the startup entry and exits.
+        // Without the storage card file, -cooked writes the startup entry and exits.
         [Fact]
         public void CookedWithoutCardWritesTheStartupEntryOnce()
         {
